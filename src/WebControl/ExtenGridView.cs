@@ -63,13 +63,11 @@ namespace Dalravik.Web.WebControl
         {
             get
             {
-                // Any stored value, including false, counts as enabled, because only null is
-                // tested.
                 if (ViewState["EnableExport"] != null)
                 {
-                    return true;
+                    return (bool)ViewState["EnableExport"];
                 }
-                return false;
+                return _EnableExport;
             }
             set { ViewState["EnableExport"] = value; }
         }
@@ -216,9 +214,7 @@ namespace Dalravik.Web.WebControl
                     }
                     if (DataSource is System.Data.DataView)
                     {
-                        // Counts the underlying table, so rows hidden by the view's filter are
-                        // still included.
-                        RecordCount = ((System.Data.DataView)DataSource).Table.Rows.Count;
+                        RecordCount = ((System.Data.DataView)DataSource).Count;
                     }
                 }
             }
@@ -328,9 +324,8 @@ namespace Dalravik.Web.WebControl
                 }
                 else
                 {
-                    // Shows the zero-based index, which is one less than the page number displayed
-                    // in the pager.
-                    PageNumberInput.Text = PageIndex.ToString();
+                    // Shows the page number as the pager counts it, which the jump reads back.
+                    PageNumberInput.Text = (PageIndex + 1).ToString();
                 }
             }
 

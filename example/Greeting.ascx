@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Dalravik.Web.TemplateAscx" %>
+<p class="greeting">Hello, <%= ControlParamter["Name"] %>!</p>
