@@ -3,7 +3,6 @@ using System.IO;
 using System.Security.Principal;
 using System.Web;
 using Dalravik.Framework.Utility;
-using Dalravik.Web;
 using Xunit;
 
 namespace Dalravik.Web.Tests

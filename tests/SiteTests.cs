@@ -108,10 +108,10 @@ namespace Dalravik.Web.Tests
         /// <summary>
         /// Posts a pager command of the grid on Default.aspx, with pageNumber in the page box.
         /// </summary>
-        private async Task<HttpResponseMessage> Pager(HttpClient client, string html, string command, string pageNumber)
+        private Task<HttpResponseMessage> Pager(HttpClient client, string html, string command, string pageNumber)
         {
             string box = Regex.Match(html, "name=\"([^\"]*_pgNumber)\"").Groups[1].Value;
-            return await Site.Post(client, "Default.aspx", html, "__EVENTTARGET", "Grid", "__EVENTARGUMENT", command, box, pageNumber);
+            return Site.Post(client, "Default.aspx", html, "__EVENTTARGET", "Grid", "__EVENTARGUMENT", command, box, pageNumber);
         }
 
         [Fact]
