@@ -27,13 +27,14 @@ namespace Dalravik.Web
 
         protected override void OnLoad(EventArgs e)
         {
-            // Any path containing "Login.aspx" is let through without a login, so the login page
-            // itself doesn't loop back on its own redirect.
-            if (HttpContext.Current.User.Identity.IsAuthenticated == false && Request.Path.IndexOf("Login.aspx") < 0)
+            // Any file path containing "Login.aspx" is let through without a login, so the login
+            // page itself doesn't loop back on its own redirect; extra path info doesn't count.
+            if (HttpContext.Current.User.Identity.IsAuthenticated == false && Request.FilePath.IndexOf("Login.aspx") < 0)
             {
-                // RedirectToLoginPage does not end the response, so base.OnLoad still runs after
-                // the redirect is issued.
+                // RedirectToLoginPage does not end the response, so it is ended here and the page
+                // is neither loaded nor rendered.
                 FormsAuthentication.RedirectToLoginPage();
+                Response.End();
             }
             base.OnLoad(e);
         }

@@ -2,6 +2,7 @@ using System.Data;
 using System.IO;
 using System.Web;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using Dalravik.Web.WebControl;
 using Xunit;
 
@@ -60,6 +61,23 @@ namespace Dalravik.Web.Tests
             grid.DataBind();
             ((IPostBackEventHandler)grid).RaisePostBackEvent("ToExcel$");
             Assert.Equal("3", grid.PageNumberInput.Text);
+        }
+
+        [Fact]
+        public void JumpMovesAGridBoundThroughADataSourceControl()
+        {
+            ExtGridView grid = Grid(null);
+            XmlDataSource rows = new XmlDataSource();
+            rows.ID = "rows";
+            rows.EnableCaching = false;
+            rows.Data = "<rows><r Id='1'/><r Id='2'/><r Id='3'/><r Id='4'/><r Id='5'/><r Id='6'/><r Id='7'/></rows>";
+            rows.XPath = "rows/r";
+            grid.Page.Controls.Add(rows);
+            grid.DataSourceID = "rows";
+            grid.DataBind();
+            grid.PageNumberInput.Text = "2";
+            ((IPostBackEventHandler)grid).RaisePostBackEvent("GoPage$0");
+            Assert.Equal(1, grid.PageIndex);
         }
 
         [Fact]

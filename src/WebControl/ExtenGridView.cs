@@ -313,11 +313,15 @@ namespace Dalravik.Web.WebControl
                     {
                         GridViewPageEventArgs eventArgs = new GridViewPageEventArgs(PageNumber - 1);
                         // The base method is called so PageIndexChanging handlers can cancel;
-                        // PageIndex is not set here, so the handler must assign NewPageIndex and
-                        // rebind.
+                        // a grid bound through DataSourceID moves here, while one bound through
+                        // DataSource needs a handler that assigns NewPageIndex and rebinds.
                         base.OnPageIndexChanging(eventArgs);
                         if (!eventArgs.Cancel)
                         {
+                            if (IsBoundUsingDataSourceID)
+                            {
+                                PageIndex = eventArgs.NewPageIndex;
+                            }
                             OnPageIndexChanged(EventArgs.Empty);
                         }
                     }

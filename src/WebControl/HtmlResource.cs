@@ -74,11 +74,14 @@ namespace Dalravik.Web.WebControl
             AddAttributesToRender(writer);
 
             // Turns an app-relative path such as "~/res/a.js" into an absolute one; the Url must
-            // be app-relative or rooted for this to work.
-            string url = VirtualPathUtility.ToAbsolute(Url);
-            // HtmlAttribute names the attribute that holds the resolved URL, e.g. "src" or "href",
-            // so it has to be set for the tag to carry the link.
-            writer.AddAttribute(HtmlAttribute, url);
+            // be app-relative or rooted for this to work. With no Url the tag carries no link.
+            if (Url.Length > 0)
+            {
+                string url = VirtualPathUtility.ToAbsolute(Url);
+                // HtmlAttribute names the attribute that holds the resolved URL, e.g. "src" or
+                // "href", so it has to be set for the tag to carry the link.
+                writer.AddAttribute(HtmlAttribute, url);
+            }
             // HtmlTag falls back to "div" when nothing is stored in view state.
             writer.RenderBeginTag(HtmlTag);
 
