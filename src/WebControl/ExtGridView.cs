@@ -14,7 +14,7 @@ namespace Dalravik.Web.WebControl
 
         #region //全局变量定义 ---------------
         //是否支持导出
-        private const bool _EnableExport = false;
+        private const bool _defaultEnableExport = false;
         private const string _defaultPageCurrentTextFormat = "当前<strong>{0}</strong>/<strong>{1}</strong>页码";
         private const string _defaultPageTotalRecordFormat = "总共<strong>{0}</strong>条记录&nbsp;";
         private const string _defaultPageGoText = "跳转";
@@ -67,7 +67,7 @@ namespace Dalravik.Web.WebControl
                 {
                     return (bool)ViewState["EnableExport"];
                 }
-                return _EnableExport;
+                return _defaultEnableExport;
             }
             set { ViewState["EnableExport"] = value; }
         }
@@ -236,8 +236,7 @@ namespace Dalravik.Web.WebControl
             {
                 //分页内容处于第1个单元格
                 TableRow pager = ((Table)(e.Row.Cells[0].Controls[0])).Rows[0];
-                TableCell cell = null;
-                cell = new TableCell();
+                TableCell cell = new TableCell();
                 // PageIndex is zero-based; on page index 2 of 5 this shows 3/5.
                 cell.Controls.Add(new LiteralControl(string.Format(PageCurrentTextFormat, PageIndex + 1, PageCount)));  //控件
                 // Inserted at index 0, so the record-count cell added after it ends up in front:
@@ -411,10 +410,10 @@ namespace Dalravik.Web.WebControl
                 ICallbackContainer container = _container as ICallbackContainer;
                 if (container != null)
                 {
-                    string scirpts = container.GetCallbackScript(this, _callbackArgument);
-                    if (!string.IsNullOrEmpty(scirpts))
+                    string scripts = container.GetCallbackScript(this, _callbackArgument);
+                    if (!string.IsNullOrEmpty(scripts))
                     {
-                        OnClientClick = scirpts;
+                        OnClientClick = scripts;
                     }
                 }
             }
