@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Drawing.Imaging;
 using System.Web;
 using System.Web.UI;
 

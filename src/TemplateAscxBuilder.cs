@@ -1,4 +1,3 @@
-using System.Drawing.Imaging;
 using System.Web;
 
 using System.Web.UI;
